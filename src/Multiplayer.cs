@@ -27,9 +27,8 @@ public class Multiplayer : MonoBehaviour
                 Background.offsetMin = new Vector2(Background.offsetMin.x + 60, Background.offsetMin.y);
                 Background.offsetMax = new Vector2(Background.offsetMax.x + 60, Background.offsetMax.y);
                 cooldown = 0.001f; 
-                // Stops at +960; 16 frames of 60 px from -960 reach 0, so the stop is reached only
-                // after the panel passes its menu position.
-                if(Background.offsetMin.x >= 960)
+                // Stops at the menu's position, 16 steps of 60 px from -960.
+                if(Background.offsetMin.x >= 0)
                 {
                     toMenu = false;
                 }
