@@ -202,8 +202,7 @@ public struct NetworkJoker : INetworkSerializable, System.IEquatable<NetworkJoke
     }
 
     /// <summary>
-    /// Field order here is the wire format, so reader and writer must agree. Lifetime is not
-    /// serialized, so a received joker always has lifetime 0.
+    /// Field order here is the wire format, so reader and writer must agree.
     /// </summary>
     public void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter
     {
@@ -212,6 +211,7 @@ public struct NetworkJoker : INetworkSerializable, System.IEquatable<NetworkJoke
         serializer.SerializeValue(ref description);
         serializer.SerializeValue(ref imageName);
         serializer.SerializeValue(ref cost);
+        serializer.SerializeValue(ref lifetime);
     }
 
     public bool Equals(NetworkJoker other)
@@ -226,8 +226,7 @@ public struct NetworkJoker : INetworkSerializable, System.IEquatable<NetworkJoke
 
     public override int GetHashCode()
     {
-        // Hashes more fields than Equals compares, so equal values may give different hashes;
-        // hash-based collections can treat same-id jokers as different.
-        return System.HashCode.Combine(id, name, description, imageName, cost);
+        // Hashes only what Equals compares, so equal jokers hash alike.
+        return id.GetHashCode();
     }
 }

@@ -57,9 +57,8 @@ public class Mover : MonoBehaviour
 
     public void flipObjectToValue(float x, float y, float z, float time, float aftertime = 0)
     {
-        // transform.rotation is a quaternion, so x, y and z here are quaternion parts, not Euler
-        // angles in degrees.
-        StartCoroutine(flip(x - transform.rotation.x, y - transform.rotation.y, z - transform.rotation.z, time, aftertime));
+        // Subtracts the current Euler angles in degrees, so the flip ends on the given value.
+        StartCoroutine(flip(x - transform.eulerAngles.x, y - transform.eulerAngles.y, z - transform.eulerAngles.z, time, aftertime));
     }
 
     private IEnumerator flip(float x, float y, float z, float time, float aftertime)
