@@ -50,7 +50,8 @@ public static class Program
                 if (button != null) { Engine.Run(button.onClick.Invoke); }
                 break;
             case "type":
-                Engine.Run(() => Find<TMP_InputField>(f => true).text = arg);
+                TMP_InputField field = Find<TMP_InputField>(f => true);
+                if (field != null) { Engine.Run(() => field.text = arg); }
                 break;
             case "hover":
             case "unhover":

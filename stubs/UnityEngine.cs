@@ -125,7 +125,6 @@ namespace UnityEngine
 
         public Quaternion rotation => parent == null ? localRotation : parent.rotation * localRotation;
         public Vector3 eulerAngles => rotation.eulerAngles;
-        public Transform root => parent == null ? this : parent.root;
 
         public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
 
