@@ -43,7 +43,7 @@ namespace Unity.Netcode
     {
         public static NetworkManager Singleton { get; private set; }
         public bool IsHost { get; private set; }
-        public bool IsClient { get; private set; }
+        private bool isClient;
         public Dictionary<ulong, NetworkClient> ConnectedClients { get; } = new Dictionary<ulong, NetworkClient>();
         public NetworkSceneManager SceneManager { get; private set; }
         private string sceneLoaded;
@@ -57,16 +57,16 @@ namespace Unity.Netcode
 
         public bool StartHost()
         {
-            if (IsClient) { return false; }
-            IsHost = IsClient = true;
+            if (isClient) { return false; }
+            IsHost = isClient = true;
             ConnectedClients[0] = new NetworkClient();
             return true;
         }
 
         public bool StartClient()
         {
-            if (IsClient) { return false; }
-            IsClient = true;
+            if (isClient) { return false; }
+            isClient = true;
             return true;
         }
 
@@ -74,7 +74,7 @@ namespace Unity.Netcode
 
         private void Update()
         {
-            if (!IsClient || IsHost) { return; }
+            if (!isClient || IsHost) { return; }
             string scene = RelayService.SceneOf(Allocation);
             if (scene != null && scene != sceneLoaded)
             {
@@ -102,16 +102,12 @@ namespace Unity.Netcode
         void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter;
     }
 
-    public interface IReaderWriter
-    {
-        bool IsReader { get; }
-    }
+    public interface IReaderWriter { }
 
     /// <summary>Writes values into a byte buffer.</summary>
     public sealed class BufferWriter : IReaderWriter
     {
         internal readonly MemoryStream stream = new MemoryStream();
-        public bool IsReader => false;
         public byte[] ToArray() => stream.ToArray();
     }
 
@@ -120,7 +116,6 @@ namespace Unity.Netcode
     {
         internal readonly MemoryStream stream;
         public BufferReader(byte[] data) { stream = new MemoryStream(data); }
-        public bool IsReader => true;
     }
 
     public sealed class BufferSerializer<T> where T : IReaderWriter
@@ -134,11 +129,9 @@ namespace Unity.Netcode
             else { writer = new BinaryWriter((readerWriter as BufferWriter).stream); }
         }
 
-        public bool IsReader => reader != null;
-
         public void SerializeValue(ref int value)
         {
-            if (IsReader) { value = reader.ReadInt32(); }
+            if (reader != null) { value = reader.ReadInt32(); }
             else { writer.Write(value); }
         }
 
@@ -155,7 +148,7 @@ namespace Unity.Netcode
 
         private string SerializeText(string text)
         {
-            if (IsReader) { return reader.ReadString(); }
+            if (reader != null) { return reader.ReadString(); }
             writer.Write(text);
             return text;
         }

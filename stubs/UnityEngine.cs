@@ -53,7 +53,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool kept;
         public string tag = "Untagged";
-        public bool activeSelf { get; private set; } = true;
         public Transform transform => (Transform)components[0];
 
         public GameObject(string name = "GameObject", params Type[] components)
@@ -74,22 +73,17 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public void SetActive(bool value) => activeSelf = value;
-
         public bool CompareTag(string t) => tag == t;
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            if (!activeSelf && !includeInactive) { return new T[0]; }
-            return components.OfType<T>()
-                .Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
-        }
+        /// <summary>No object is ever made inactive here, so includeInactive changes nothing.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+            components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
 
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.Find(o => o.activeSelf && o.tag == tag);
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.Find(o => o.tag == tag);
     }
 
     public class Component : Object
@@ -319,13 +313,13 @@ namespace UnityEngine
             foreach (Transform child in go.transform) { Remove(child.gameObject); }
         }
 
-        /// <summary>Shown: active, in the scene, and neither it nor a parent at scale 0.</summary>
+        /// <summary>Shown: in the scene, and neither it nor a parent at scale 0.</summary>
         public static bool Shown(GameObject go) =>
-            objects.Contains(go) && go.activeSelf && go.transform.localScale.x != 0
+            objects.Contains(go) && go.transform.localScale.x != 0
             && (go.transform.parent == null || Shown(go.transform.parent.gameObject));
 
         private static List<MonoBehaviour> Behaviours() =>
-            objects.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
+            objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 
         private static void Call(MonoBehaviour b, string method)
         {
