@@ -109,7 +109,13 @@ public class RoomCreator : MonoBehaviour
             {
                 // Polled every frame with no throttle; failures, including rate limits, are
                 // swallowed by the empty catch.
-                hostLobby = await LobbyService.Instance.GetLobbyAsync(hostLobby.Id);
+                Lobby lobby = await LobbyService.Instance.GetLobbyAsync(hostLobby.Id);
+                // A fetch that ends after the room was deleted or replaced is dropped.
+                if(hostLobby == null || hostLobby.Id != lobby.Id)
+                {
+                    return;
+                }
+                hostLobby = lobby;
                 if(hostLobby.Data["StartGame"].Value != "0")
                 {
                     // Count 1 means only the host itself is connected, so the scene load is tried
@@ -174,16 +180,15 @@ public class RoomCreator : MonoBehaviour
                 {
                     guestLobby = await LobbyService.Instance.GetLobbyAsync(guestLobby.Id);
 
-                    // A value other than "0" is the Relay join code the host published.
-                    if(guestLobby.Data["StartGame"].Value != "0")
+                    // A value other than "0" is the Relay join code the host published; it is
+                    // joined once, until the client has started.
+                    if(guestLobby.Data["StartGame"].Value != "0" && !NetworkManager.Singleton.IsClient)
                     {
                         try
                         {
                             JoinAllocation joinAllocation = await RelayService.Instance.JoinAllocationAsync(guestLobby.Data["StartGame"].Value);
                             RelayServerData relayServerData = new RelayServerData(joinAllocation, "dtls");
                             NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().SetRelayServerData(relayServerData);
-                            // Runs on every 2-second poll while the code is set, so StartClient
-                            // may be called again after the client has already started.
                             NetworkManager.Singleton.StartClient();
                         }
                         catch(System.Exception e)
@@ -208,9 +213,14 @@ public class RoomCreator : MonoBehaviour
                         quitButton.onClick.RemoveListener(LeaveRoom);
                     }
                 }
-                catch
+                catch(System.Exception e)
                 {
-                    // Any fetch failure is taken to mean the room was deleted.
+                    // Only a room that is not found any more was deleted; other failures are
+                    // tried again on the next poll.
+                    if(!e.Message.Contains("not found"))
+                    {
+                        return;
+                    }
                     cooldown2 = 0f;
                     errorText.text = "Pokój w którym byłeś został usunięty";
                     guestLobby = null;
@@ -251,7 +261,7 @@ public class RoomCreator : MonoBehaviour
         catch
         {
             Debug.Log("błąd");
-            // Returns null on failure; StartGame then writes null into StartGame.
+            // Returns null on failure; StartGame then publishes nothing.
             return null;
         }
     }
@@ -418,6 +428,10 @@ public class RoomCreator : MonoBehaviour
             // The host starts first, then publishes the code; the guest polls it and joins as a
             // client.
             string relayCode = await CreateRelay();
+            if(relayCode == null)
+            {
+                return;
+            }
 
             hostLobby = await Lobbies.Instance.UpdateLobbyAsync(hostLobby.Id, new UpdateLobbyOptions //StartGame ustawiana na relayCode - wszyscy połączeni gracze mogą rozpocząć grę
             {

@@ -43,7 +43,7 @@ namespace Unity.Netcode
     {
         public static NetworkManager Singleton { get; private set; }
         public bool IsHost { get; private set; }
-        private bool isClient;
+        public bool IsClient { get; private set; }
         public Dictionary<ulong, NetworkClient> ConnectedClients { get; } = new Dictionary<ulong, NetworkClient>();
         public NetworkSceneManager SceneManager { get; private set; }
         private string sceneLoaded;
@@ -57,16 +57,16 @@ namespace Unity.Netcode
 
         public bool StartHost()
         {
-            if (isClient) { return false; }
-            IsHost = isClient = true;
+            if (IsClient) { return false; }
+            IsHost = IsClient = true;
             ConnectedClients[0] = new NetworkClient();
             return true;
         }
 
         public bool StartClient()
         {
-            if (isClient) { return false; }
-            isClient = true;
+            if (IsClient) { return false; }
+            IsClient = true;
             return true;
         }
 
@@ -74,7 +74,7 @@ namespace Unity.Netcode
 
         private void Update()
         {
-            if (!isClient || IsHost) { return; }
+            if (!IsClient || IsHost) { return; }
             string scene = RelayService.SceneOf(Allocation);
             if (scene != null && scene != sceneLoaded)
             {
