@@ -135,8 +135,7 @@ public class RoomCreator : MonoBehaviour
             // out on the first frame, then every 15 s.
             if(LobbyTimer < 0) //Lobby pozostaje na lobby Api dłużej niż 30 sekund
             {
-                float heartbeatTimer = 15f;
-                LobbyTimer = heartbeatTimer;
+                LobbyTimer = 15f;
                 await LobbyService.Instance.SendHeartbeatPingAsync(hostLobby.Id);
             }
 
