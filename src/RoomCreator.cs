@@ -36,8 +36,8 @@ public class RoomCreator : MonoBehaviour
     private bool creatingRoom = false;
     private bool destroyingRoom = false;
     private float cooldown = 0;
-    private float cooldown1 = 0;
-    private float cooldown2 = 0;
+    private float hostCooldown = 0;
+    private float guestCooldown = 0;
 
     private async void Start()
     {
@@ -139,9 +139,9 @@ public class RoomCreator : MonoBehaviour
                 await LobbyService.Instance.SendHeartbeatPingAsync(hostLobby.Id);
             }
 
-            if(cooldown1 <= 0) //Nie musi być wykonywane X razy na sekundę, ma to na celu zmniejsznie zapotrzebowania na gui
+            if(hostCooldown <= 0) //Nie musi być wykonywane X razy na sekundę, ma to na celu zmniejsznie zapotrzebowania na gui
             {
-                cooldown1 = 2f;
+                hostCooldown = 2f;
                 // Two players means the guest is present; start and kick appear only then.
                 if(hostLobby.Players.Count == 2) //Host informuje zawsze od razu o dołączającym graczu
                 {
@@ -165,15 +165,15 @@ public class RoomCreator : MonoBehaviour
             }
             else
             {
-                cooldown1 -= Time.deltaTime;
+                hostCooldown -= Time.deltaTime;
             }
         }
 
         if(guestLobby != null) //Guest lobby
         {
-            if(cooldown2 <= 0) //Nie musi być wykonywane X razy na sekundę, ma to na celu zmniejsznie zapotrzebowania na gui
+            if(guestCooldown <= 0) //Nie musi być wykonywane X razy na sekundę, ma to na celu zmniejsznie zapotrzebowania na gui
             {
-                cooldown2 = 2f;
+                guestCooldown = 2f;
                 
                 try
                 {
@@ -199,7 +199,7 @@ public class RoomCreator : MonoBehaviour
                     // Not being in the player list means the host removed this player.
                     if(!guestLobby.Players.Exists(player => player.Id == AuthenticationService.Instance.PlayerId))
                     {
-                        cooldown2 = 0f;
+                        guestCooldown = 0f;
                         errorText.text = "Zostałeś wyrzucony z pokoju";
                         guestLobby = null;
                         quit.text = "";
@@ -220,7 +220,7 @@ public class RoomCreator : MonoBehaviour
                     {
                         return;
                     }
-                    cooldown2 = 0f;
+                    guestCooldown = 0f;
                     errorText.text = "Pokój w którym byłeś został usunięty";
                     guestLobby = null;
                     quit.text = "";
@@ -234,7 +234,7 @@ public class RoomCreator : MonoBehaviour
             }
             else
             {
-                cooldown2 -= Time.deltaTime;
+                guestCooldown -= Time.deltaTime;
             }
         }
     }
