@@ -333,7 +333,7 @@ public class RoomCreator : MonoBehaviour
         {
             // Removes zero-width spaces, since the TMP text component adds U+200B to its text.
             // Codes not 6 characters long are ignored with no message.
-            string joinRoomCode = (codeInput.text).Trim().Replace("\u200B", "");
+            string joinRoomCode = codeInput.text.Trim().Replace("\u200B", "");
             if(joinRoomCode.Length == 6)
             {
                 guestLobby = await Lobbies.Instance.JoinLobbyByCodeAsync(joinRoomCode);
@@ -405,7 +405,7 @@ public class RoomCreator : MonoBehaviour
                 // Removes the 6-character "Gracz " prefix from the guest label to get the player
                 // id; if the label is shorter, Substring throws ArgumentOutOfRangeException, which
                 // this catch does not handle.
-                string kickedPlayerId = (guestText.text).Trim().Replace("\u200B", "").Substring(6);
+                string kickedPlayerId = guestText.text.Trim().Replace("\u200B", "").Substring(6);
                 Debug.Log(kickedPlayerId);
                 await LobbyService.Instance.RemovePlayerAsync(hostLobby.Id, kickedPlayerId);
             }
